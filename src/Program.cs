@@ -3,7 +3,6 @@ using DofusRetroSniffer;
 using DofusRetroSniffer.Extensions;
 using DofusRetroSniffer.Network;
 using DofusRetroSniffer.UI;
-using DofusRetroSniffer.Utils;
 using Microsoft.Extensions.DependencyInjection;
 using Serilog;
 
@@ -16,13 +15,7 @@ Log.Logger = new LoggerConfiguration()
    .WriteTo.File(Path.Combine(AppContext.BaseDirectory, "sniffer.log"))
    .CreateLogger();
 
-using (ServiceProvider provider = new ServiceCollection()
-   .AddSingleton(config)
-   .AddSingleton<ITcpBroadcaster, TcpBroadcaster>()
-   .AddSingleton<PacketViewerApp>()
-   .AddSingleton<IPacketLogger, PacketLogger>()
-   .AddSingleton<ISniffer, Sniffer>()
-   .BuildServiceProvider())
+using (ServiceProvider provider = config.BuildSnifferServices())
 {
    provider.GetRequiredService<ITcpBroadcaster>().Start();
    provider.StartSniffer();

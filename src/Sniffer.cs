@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System.Text;
 using DofusRetroSniffer.Network.Packets;
 using DofusRetroSniffer.Utils;
@@ -77,7 +78,7 @@ public sealed class Sniffer : ISniffer
          while ((end = buffer.IndexOf(0)) >= 0)
          {
             int length = !isIncoming && end > 0 && buffer[end - 1] == '\n' ? end - 1 : end;
-            string text = Encoding.UTF8.GetString(buffer.GetRange(0, length).ToArray());
+            string text = Encoding.UTF8.GetString(CollectionsMarshal.AsSpan(buffer)[..length]);
             buffer.RemoveRange(0, end + 1);
             _packetLogger.Write(new RawDofusPacket(isIncoming, raw.Timeval.Date.ToLocalTime(), text, sessionId, localPort));
          }
