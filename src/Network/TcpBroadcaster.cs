@@ -66,9 +66,16 @@ public sealed class TcpBroadcaster : ITcpBroadcaster, IDisposable
       {
          // With no timeout, TryAdd returns false at once when the queue already holds
          // ClientQueueCapacity lines.
-         if (!handle.Queue.TryAdd(data))
+         try
          {
-            _logger.Warning("Client #{Id} : file d'envoi pleine (client trop lent) → paquet perdu pour lui uniquement", id);
+            if (!handle.Queue.TryAdd(data))
+            {
+               _logger.Warning("Client #{Id} : file d'envoi pleine (client trop lent) → paquet perdu pour lui uniquement", id);
+            }
+         }
+         catch (InvalidOperationException)
+         {
+            //client removed meanwhile: its queue is completed, so it is skipped
          }
       }
    }

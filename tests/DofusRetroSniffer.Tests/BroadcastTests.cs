@@ -28,4 +28,30 @@ public class BroadcastTests
       Assert.Equal(7, json.GetProperty("SessionId").GetInt32());
       Assert.Equal(4321, json.GetProperty("LocalPort").GetInt32());
    }
+
+   [Fact]
+   public async Task ClientsLeavingDuringBroadcastsDoNotStopThem()
+   {
+      SnifferConfig config = TestNetwork.LoopbackConfig();
+      using var broadcaster = new TcpBroadcaster(config);
+      broadcaster.Start();
+      // Clients keep connecting and resetting: each one's writer fails and completes its queue
+      // while the broadcasts go on.
+      Task leaving = Task.Run(() =>
+      {
+         for (int round = 0; round < 100; round++)
+         {
+            var clients = Enumerable.Range(0, 10).Select(_ => new TcpClient("127.0.0.1", config.BroadcastPort)).ToList();
+            foreach (TcpClient client in clients)
+            {
+               client.GetStream().ReadByte(); // its writer is running
+               client.LingerState = new LingerOption(true, 0);
+               client.Close();
+            }
+         }
+      });
+      while (!leaving.IsCompleted)
+         broadcaster.Broadcast(new RawDofusPacket(true, DateTime.Now, "GAS1"));
+      await leaving;
+   }
 }
