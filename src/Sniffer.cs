@@ -25,6 +25,10 @@ public sealed class Sniffer : ISniffer
    /// Bytes of a message not yet complete, per local port and direction.
    /// </summary>
    private readonly Dictionary<(ushort LocalPort, bool IsIncoming), List<byte>> _buffers = new();
+   /// <summary>
+   /// Directions of open connections that have sent their FIN.
+   /// </summary>
+   private readonly HashSet<(ushort LocalPort, bool IsIncoming)> _finished = new();
    private int _lastSessionId;
    private LibPcapLiveDevice? _device;
 
@@ -40,7 +44,7 @@ public sealed class Sniffer : ISniffer
                    d => d.Addresses.Any(a => a.Addr?.ipAddress?.ToString() == _config.LocalIp))
                 ?? throw new InvalidOperationException($"No capture device holds the address {_config.LocalIp}");
       _device.OnPacketArrival += OnPacketArrival;
-      _device.Open(new DeviceConfiguration { Mode = DeviceModes.None, ReadTimeout = 100, Immediate = true });
+      _device.Open(new DeviceConfiguration { Mode = DeviceModes.None, ReadTimeout = 100 });
       // The proxy, when set, stands between the client and the servers: its traffic is captured too.
       IEnumerable<string> peers = _config.ProxyIp is null ? _config.Servers : _config.Servers.Append(_config.ProxyIp);
       _device.Filter = $"tcp port {_config.GamePort} and host {_config.LocalIp} and ({string.Join(" or ", peers.Select(ip => $"host {ip}"))})";
@@ -84,11 +88,16 @@ public sealed class Sniffer : ISniffer
          }
       }
 
-      if (tcp.Finished || tcp.Reset)
+      // A FIN ends one direction only: the connection is forgotten once both have ended, or on a reset.
+      if (tcp.Finished)
+         _finished.Add((localPort, isIncoming));
+      if (tcp.Reset || (_finished.Contains((localPort, true)) && _finished.Contains((localPort, false))))
       {
          _sessions.Remove(localPort);
          _buffers.Remove((localPort, true));
          _buffers.Remove((localPort, false));
+         _finished.Remove((localPort, true));
+         _finished.Remove((localPort, false));
       }
    }
 }
